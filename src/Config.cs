@@ -2,6 +2,7 @@ namespace MultipleThreads
 {
     using System;
     using System.Collections.Generic;
+    using System.IO;
     using System.Linq;
     using System.Linq.Expressions;
     using System.Xml.Serialization;
@@ -10,7 +11,7 @@ namespace MultipleThreads
     public class Const
     {
         public static string ConfigFilePath = EnvironmentHelper.CurrentExecuteDir;
-        public static string XMLFileFullPathConst = EnvironmentHelper.CurrentExecuteDir + "\\Config\\" + "{0}.xml";
+        public static string XMLFileFullPathConst = Path.Combine(EnvironmentHelper.CurrentExecuteDir, "Config", "{0}.xml");
         public static string ConfigFileFullPath = string.Format(XMLFileFullPathConst, "config");
     }
 
