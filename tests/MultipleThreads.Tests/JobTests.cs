@@ -9,27 +9,10 @@ namespace MultipleThreads.Tests
 
     public class JobTests
     {
-        private const string ConfigTemplate = @"<?xml version=""1.0"" encoding=""utf-8""?>
-<Config>
-  <SelectedRunModelName>Test</SelectedRunModelName>
-  <SelectedWorkInfoId>1</SelectedWorkInfoId>
-  <StatisticsFileName>statistics.txt</StatisticsFileName>
-  <RunModels>
-    <RunModel Name=""Test"">{0}</RunModel>
-  </RunModels>
-  <WorkInfos>
-    <WorkInfo Id=""1"">
-      <ClassName>SampleWork.Work</ClassName>
-      <Module>SampleWork.dll</Module>
-      <FilePath>.</FilePath>
-      <EntryMethod>Run</EntryMethod>
-      <MethodParameters>42</MethodParameters>
-      <Description>test</Description>
-    </WorkInfo>
-  </WorkInfos>
-</Config>";
-
-        private static string PrepareRunFolder(string runModel)
+        /// <summary>
+        /// The shipped config, with the work module read from the run folder itself.
+        /// </summary>
+        private static string PrepareRunFolder(string runModelName)
         {
             string dir = Path.Combine(Path.GetTempPath(), "MultipleThreads.Tests." + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(dir, "Config"));
@@ -37,7 +20,9 @@ namespace MultipleThreads.Tests
             {
                 File.Copy(Path.Combine(AppContext.BaseDirectory, file), Path.Combine(dir, file));
             }
-            File.WriteAllText(Path.Combine(dir, "Config", "config.xml"), string.Format(ConfigTemplate, runModel));
+            string config = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Config", "config.xml"));
+            config = config.Replace(">Timed<", ">" + runModelName + "<").Replace("<MultipleThreadAmount>4<", "<MultipleThreadAmount>2<").Replace("<FilePath>plugins<", "<FilePath>.<");
+            File.WriteAllText(Path.Combine(dir, "Config", "config.xml"), config);
             return dir;
         }
 
@@ -72,7 +57,7 @@ namespace MultipleThreads.Tests
         [Fact]
         public void TimedRunStopsByItselfAndAppendsStatistics()
         {
-            string dir = PrepareRunFolder("<IntervalTime>50</IntervalTime><ThreadAmountReadFromConfig>true</ThreadAmountReadFromConfig><MultipleThreadAmount>2</MultipleThreadAmount><LimitRunTime>true</LimitRunTime><RunTime>0.02</RunTime>");
+            string dir = PrepareRunFolder("Timed");
             using (Process process = Start(dir))
             {
                 AssertExitsWithZero(process, "the timed run did not stop by itself");
@@ -83,7 +68,7 @@ namespace MultipleThreads.Tests
         [Fact]
         public void RunWithoutTimeLimitStopsOnCtrlC()
         {
-            string dir = PrepareRunFolder("<IntervalTime>50</IntervalTime><ThreadAmountReadFromConfig>false</ThreadAmountReadFromConfig><LimitRunTime>false</LimitRunTime>");
+            string dir = PrepareRunFolder("UntilCtrlC");
             using (Process process = Start(dir))
             {
                 Thread.Sleep(3000);
