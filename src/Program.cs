@@ -107,7 +107,12 @@ namespace MultipleThreads
                 timeConsumed = current.Subtract(start).TotalMinutes;
                 if (timeConsumed >= Config.DefaultConfig.SelectedRunModel.RunTime)
                 {
-                    ApplicationExit();
+                    // Holds lockObj like the last worker does, so the counters cannot change
+                    // while the statistics are written.
+                    lock (lockObj)
+                    {
+                        ApplicationExit();
+                    }
                 }
                 Thread.Sleep(10);
                 current = DateTime.Now;
