@@ -41,15 +41,13 @@ namespace MultipleThreads
                 _activeThreadAmount++;
             }
 
-            bool sucees = true;
             while (true)
             {
                 // _stop is read without a lock or volatile, so a worker may finish one more call
                 // after Ctrl+C.
                 if (!_stop)
                 {
-                    sucees = Helper.StartWork();
-                    AddCounter(sucees);
+                    AddCounter(Helper.StartWork());
                     Thread.Sleep(Config.DefaultConfig.SelectedRunModel.IntervalTime);
                 }
                 else
