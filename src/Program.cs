@@ -20,9 +20,9 @@ namespace MultipleThreads
 
             for (int i = 0; i < _maxConcurrentlyThreads; i++)
             {
-                Thread consumer = new Thread(new ThreadStart(ThreadMethod));
-                consumer.Name = string.Format("WorkThread{0}", i + 1);
-                consumer.Start();
+                Thread worker = new Thread(new ThreadStart(ThreadMethod));
+                worker.Name = string.Format("WorkThread{0}", i + 1);
+                worker.Start();
             }
             // Without a time limit Main returns at once and the process lives on the worker
             // threads until Ctrl+C stops them.
