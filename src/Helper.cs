@@ -13,10 +13,10 @@ namespace MultipleThreads
         {
             // Resolves to executable directory, then FilePath, then Module, e.g. "plugins" and
             // "Work.dll" give the dll inside the plugins folder.
-            string moduleAssetBasePath = Path.Combine(EnvironmentHelper.CurrentExecuteDir, Config.DefaultConfig.SelectedWorkInfo.FilePath, Config.DefaultConfig.SelectedWorkInfo.Module);
-            if (!File.Exists(moduleAssetBasePath))
+            string modulePath = Path.Combine(EnvironmentHelper.CurrentExecuteDir, Config.DefaultConfig.SelectedWorkInfo.FilePath, Config.DefaultConfig.SelectedWorkInfo.Module);
+            if (!File.Exists(modulePath))
             {
-                throw new FileNotFoundException(moduleAssetBasePath);
+                throw new FileNotFoundException(modulePath);
             }
 
             Type type = null;
@@ -26,10 +26,10 @@ namespace MultipleThreads
             {
                 // Runs on every call from every thread; repeated loads of the same path return the
                 // already loaded assembly rather than a fresh copy.
-                Assembly assembly = Assembly.LoadFrom(moduleAssetBasePath);
+                Assembly assembly = Assembly.LoadFrom(modulePath);
                 if (null == assembly)
                 {
-                    Logger.DefaultFileLogger.LogError(string.Format("{0} Could not load assembly: {1}", Thread.CurrentThread.Name, moduleAssetBasePath), null);
+                    Logger.DefaultFileLogger.LogError(string.Format("{0} Could not load assembly: {1}", Thread.CurrentThread.Name, modulePath), null);
                     return false;
                 }
 
@@ -59,22 +59,22 @@ namespace MultipleThreads
             {
                 // Requires a public parameterless constructor; a new instance is made for each
                 // call, so no state carries between calls.
-                object instanceType = Activator.CreateInstance(type);
-                object obj = null;
+                object instance = Activator.CreateInstance(type);
+                object returnValue = null;
                 if (string.IsNullOrEmpty(Config.DefaultConfig.SelectedWorkInfo.MethodParameters))
                 {
                     // With no parameters configured the method must take no arguments, otherwise
                     // Invoke throws and the call counts as failed.
-                    obj = workMethod.Invoke(instanceType, null);
+                    returnValue = workMethod.Invoke(instance, null);
                 }
                 else
                 {
-                    obj = workMethod.Invoke(instanceType, new object[] { Config.DefaultConfig.SelectedWorkInfo.MethodParameters });
+                    returnValue = workMethod.Invoke(instance, new object[] { Config.DefaultConfig.SelectedWorkInfo.MethodParameters });
                 }
 
                 // Any return value whose text is "false" in any case, including a string, counts
                 // as failure; null and every other value count as success.
-                if (obj != null && obj.ToString().Equals("false", StringComparison.OrdinalIgnoreCase))
+                if (returnValue != null && returnValue.ToString().Equals("false", StringComparison.OrdinalIgnoreCase))
                 {
                     return false;
                 }
