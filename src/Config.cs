@@ -10,7 +10,7 @@ namespace MultipleThreads
 
     public class Const
     {
-        public static string ConfigFilePath = EnvironmentHelper.CurrentExecuteDir;
+        public static string ExecuteDir = EnvironmentHelper.CurrentExecuteDir;
         public static string XMLFileFullPathConst = Path.Combine(EnvironmentHelper.CurrentExecuteDir, "Config", "{0}.xml");
         public static string ConfigFileFullPath = string.Format(XMLFileFullPathConst, "config");
     }

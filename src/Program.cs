@@ -151,7 +151,7 @@ namespace MultipleThreads
                     speed);
 
             // The statistics file sits beside the executable, not in the Config folder.
-            string targetFilePath = Path.Combine(Const.ConfigFilePath, Config.DefaultConfig.StatisticsFileName);
+            string targetFilePath = Path.Combine(Const.ExecuteDir, Config.DefaultConfig.StatisticsFileName);
             File.AppendAllText(targetFilePath, result);
             // The one-second pause happens before the process is ended, and the workers are not
             // waited on.
